@@ -1,0 +1,307 @@
+using System.Web;
+using System.Web.Mvc;
+using System.Linq;
+using System.Collections;
+using System.Collections.Generic;
+using System.Web.UI;
+using TelerikMvcApplication3.Models;
+using Telerik.Web.Mvc;
+using System;
+using Telerik.Web.Mvc.Extensions;
+using Telerik.Web.Mvc.Infrastructure;
+
+namespace TelerikMvcApplication3.Controllers
+{
+    [HandleError]
+    public class HomeController : Controller
+    {
+        [GridAction(GridName = "Grid")]
+        public ActionResult Index(GridCommand command)
+        {
+            return View(new CustomBindingModel
+            {
+                Items = GetData(!IsEmptyCommand(command) ? command : new GridCommand())
+            });
+        }
+
+        private bool IsEmptyCommand(GridCommand command)
+        {
+            return command.PageSize == 0;
+        }
+        private IEnumerable GetData(GridCommand command)
+        {
+            using (var northwind = new NorthwindDataContext())
+            {
+                var orders = northwind.Products.AsQueryable();
+
+                ViewData["Total"] = orders.Count();
+                var groups = command.GroupDescriptors;
+
+                orders = ApplySorting(orders, groups, command.SortDescriptors);
+                orders = ApplyPaging(command.Page, command.PageSize, orders);
+
+
+
+                if (groups.Any())
+                {
+                    return ApplyGrouping(orders, groups);
+                }
+                else
+                {
+                    return orders.ToList();
+                }
+            }
+        }
+
+        private static IEnumerable<AggregateFunctionsGroup> ApplyGrouping(IQueryable<Product> data, IList<GroupDescriptor> groupDescriptors)
+        {
+            System.Func<IEnumerable<Product>, IEnumerable<AggregateFunctionsGroup>> tempSelector = null;
+
+            foreach (var groupField in groupDescriptors.Reverse())
+            {
+                if (tempSelector == null)
+                {
+
+                    if (groupField.Member == ("ProductName"))
+                    {
+                        tempSelector = (g) => BuildInnerGroup(
+                                                    g.Select((p) => p),
+                                                    p => p.ProductName,
+                                                    (i) => i.ToList());
+                    }
+                    else
+                        if (groupField.Member == ("ProductID"))
+                        {
+                            tempSelector = (g) => BuildInnerGroup(
+                                                      g.Select((p) => p),
+                                                      p => p.ProductID,
+                                                      (i) => i.ToList());
+                        }
+                        else
+                            if (groupField.Member == ("QuantityPerUnit"))
+                        {
+                            tempSelector = (g) => BuildInnerGroup(
+                                                        g.Select((p) => p),
+                                                        p => p.QuantityPerUnit,
+                                                        (i) => i.ToList());
+                        }
+                            else
+                            {
+                                if (groupField.Member == ("Discontinued"))
+                                {
+                                    tempSelector = (g) => BuildInnerGroup(
+                                                                g.Select((p) => p),
+                                                                p => p.Discontinued,
+                                                                (i) => i.ToList());
+                                }
+
+                            }
+
+
+                }
+                else
+                {
+
+
+                    if (groupField.Member == ("ProductName"))
+                    {
+                        var tempSelector2 = tempSelector;
+                        tempSelector = (g) => BuildOuterGroup(
+                                                    g,
+                                                    p => p.ProductName,
+                                                    tempSelector2);
+                    }
+                    else
+                        if (groupField.Member == ("ProductID"))
+                        {
+                            var tempSelector2 = tempSelector;
+                            tempSelector = (g) => BuildOuterGroup(
+                                                    g,
+                                                    p => p.ProductID,
+                                                    tempSelector2);
+                        }
+                        else
+                            if (groupField.Member == ("QuantityPerUnit"))
+                            {
+                                var tempSelector2 = tempSelector;
+                                tempSelector = (g) => BuildOuterGroup(
+                                                    g,
+                                                    p => p.QuantityPerUnit,
+                                                    tempSelector2);
+                            }
+                            else
+                            {
+                                if (groupField.Member == ("Discontinued"))
+                                {
+                                    var tempSelector2 = tempSelector;
+                                    tempSelector = (g) => BuildOuterGroup(
+                                                    g,
+                                                    p => p.Discontinued,
+                                                    tempSelector2);
+                                }
+                            }
+                }
+            }
+            var groups = tempSelector(data).ToList();
+            return groups;
+        }
+
+        private static IEnumerable<AggregateFunctionsGroup> BuildOuterGroup<U>(IEnumerable<Product> group, System.Func<Product, U> groupSelector, System.Func<IEnumerable<Product>, IEnumerable<AggregateFunctionsGroup>> subgroupSelector)
+        {
+            return group.GroupBy(groupSelector).Select(c => new AggregateFunctionsGroup
+            {
+                Key = c.Key,
+                HasSubgroups = true,
+                Items = subgroupSelector(c).ToList()
+            });
+        }
+
+        private static IEnumerable<AggregateFunctionsGroup> BuildInnerGroup<U>(IEnumerable<Product> group, System.Func<Product, U> groupSelector, System.Func<IEnumerable<Product>, IEnumerable> innerSelector)
+        {
+            return group.GroupBy(groupSelector).Select(i => new AggregateFunctionsGroup
+            {
+                Key = i.Key,
+                Items = innerSelector(i)
+            });
+        }
+
+        private static IQueryable<Product> ApplyPaging(int currentPage, int pageSize, IQueryable<Product> data)
+        {
+            if (pageSize > 0)
+            {
+                data = data.Skip((currentPage - 1) * pageSize);
+            }
+
+            data = data.Take(pageSize);
+            return data;
+        }
+        private static IQueryable<Product> ApplySorting(IQueryable<Product> data,
+                                                  IList<GroupDescriptor> groupDescriptors,
+                                                  IList<SortDescriptor> sortDescriptors)
+        {
+
+            if (groupDescriptors.Any())
+            {
+                foreach (GroupDescriptor group in groupDescriptors.Reverse())
+                {
+                    if (group.SortDirection == System.ComponentModel.ListSortDirection.Ascending)
+
+
+                        switch (group.Member)
+                        {
+                            case ("ProductID"):
+                                {
+                                    data = data.OrderBy((order) => order.ProductID);
+                                    break;
+                                }
+                            case ("ProductName"):
+                                {
+                                    data = data.OrderBy((order) => order.ProductName);
+                                    break;
+                                }
+                            case ("Discontinued"):
+                                {
+                                    data = data.OrderBy((order) => order.Discontinued);
+                                    break;
+                                }
+
+                            case ("QuantityPerUnit"):
+                                {
+                                    data = data.OrderBy((order) => order.QuantityPerUnit);
+                                    break;
+                                }
+                        }
+                    else
+
+
+                        switch (group.Member)
+                        {
+                            case ("ProductID"):
+                                {
+                                    data = data.OrderByDescending((order) => order.ProductID);
+                                    break;
+                                }
+                            case ("ProductName"):
+                                {
+                                    data = data.OrderByDescending((order) => order.ProductName);
+                                    break;
+                                }
+                            case ("Discontinued"):
+                                {
+                                    data = data.OrderByDescending((order) => order.Discontinued);
+                                    break;
+                                }
+
+                            case ("QuantityPerUnit"):
+                                {
+                                    data = data.OrderByDescending((order) => order.QuantityPerUnit);
+                                    break;
+                                }
+                        }
+                }
+            }
+
+            if (sortDescriptors.Any())
+            {
+                foreach (SortDescriptor descriptor in sortDescriptors)
+                {
+                    if (descriptor.SortDirection == System.ComponentModel.ListSortDirection.Ascending)
+
+
+                        switch (descriptor.Member)
+                        {
+                            case ("ProductID"):
+                                {
+                                    data = data.OrderBy((order) => order.ProductID);
+                                    break;
+                                }
+                            case ("ProductName"):
+                                {
+                                    data = data.OrderBy((order) => order.ProductName);
+                                    break;
+                                }
+                            case ("Discontinued"):
+                                {
+                                    data = data.OrderBy((order) => order.Discontinued);
+                                    break;
+                                }
+
+                            case ("QuantityPerUnit"):
+                                {
+                                    data = data.OrderBy((order) => order.QuantityPerUnit);
+                                    break;
+                                }
+                        }
+                    else
+
+
+                        switch (descriptor.Member)
+                        {
+                            case ("ProductID"):
+                                {
+                                    data = data.OrderByDescending((order) => order.ProductID);
+                                    break;
+                                }
+                            case ("ProductName"):
+                                {
+                                    data = data.OrderByDescending((order) => order.ProductName);
+                                    break;
+                                }
+                            case ("Discontinued"):
+                                {
+                                    data = data.OrderByDescending((order) => order.Discontinued);
+                                    break;
+                                }
+
+                            case ("QuantityPerUnit"):
+                                {
+                                    data = data.OrderByDescending((order) => order.QuantityPerUnit);
+                                    break;
+                                }
+                        }
+                }
+            }
+            return data;
+        }
+    }
+}
