@@ -1,0 +1,22 @@
+CREATE TABLE Products (ProductID int PRIMARY KEY, ProductName nvarchar(40) NOT NULL, QuantityPerUnit nvarchar(20), Discontinued bit NOT NULL);
+INSERT INTO Products (ProductID, ProductName, QuantityPerUnit, Discontinued) VALUES
+(1, 'Chai', '10 boxes x 20 bags', 0),
+(2, 'Chang', '24 - 12 oz bottles', 0),
+(3, 'Aniseed Syrup', '12 - 550 ml bottles', 0),
+(4, 'Chef Anton''s Cajun Seasoning', '48 - 6 oz jars', 0),
+(5, 'Chef Anton''s Gumbo Mix', '36 boxes', 1),
+(6, 'Grandma''s Boysenberry Spread', '12 - 8 oz jars', 0),
+(7, 'Uncle Bob''s Organic Dried Pears', '12 - 1 lb pkgs.', 0),
+(8, 'Northwoods Cranberry Sauce', '12 - 12 oz jars', 0),
+(9, 'Mishi Kobe Niku', '18 - 500 g pkgs.', 1),
+(10, 'Ikura', '12 - 200 ml jars', 0),
+(11, 'Queso Cabrales', '1 kg pkg.', 0),
+(12, 'Queso Manchego La Pastora', '10 - 500 g pkgs.', 0),
+(13, 'Konbu', '2 kg box', 0),
+(14, 'Tofu', '40 - 100 g pkgs.', 0),
+(15, 'Genen Shouyu', '24 - 250 ml bottles', 0),
+(16, 'Pavlova', '32 - 500 g boxes', 0),
+(17, 'Alice Mutton', '20 - 1 kg tins', 1),
+(18, 'Carnarvon Tigers', '16 kg pkg.', 0),
+(19, 'Teatime Chocolate Biscuits', '10 boxes x 12 pieces', 0),
+(20, 'Sir Rodney''s Marmalade', '30 gift boxes', 0);
