@@ -25,10 +25,11 @@ LOGIN = (token(0xE3, b"\x07\x05" + COLLATION + b"\x00")
 
 
 def value(kind, v):
-    if kind is str:
-        return b"\xff\xff" if v is None else struct.pack("<H", len(v.encode("utf-16le"))) + v.encode("utf-16le")
     if v is None:
-        return b"\x00"
+        return b"\xff\xff" if kind is str else b"\x00"
+    if kind is str:
+        text = v.encode("utf-16le")
+        return struct.pack("<H", len(text)) + text
     return b"\x01" + bytes([v]) if kind is bool else b"\x04" + struct.pack("<i", v)
 
 
