@@ -41,6 +41,7 @@ namespace TelerikMvcApplication3.Tests
         [InlineData("ProductName-desc", new[] { 7, 14, 19, 20, 12 })]
         [InlineData("QuantityPerUnit-asc", new[] { 11, 12, 19, 1, 7 })]
         [InlineData("Unknown-asc", new[] { 1, 2, 3, 4, 5 })]
+        [InlineData("Discontinued-desc~ProductName-asc", new[] { 17, 5, 9, 3, 18 })]
         public void Sorting(string orderBy, int[] productIds)
         {
             Assert.Equal(productIds, Items<Product>(Index(1, 5, orderBy)).Select(p => p.ProductID));
@@ -54,6 +55,13 @@ namespace TelerikMvcApplication3.Tests
             var groups = Items<AggregateFunctionsGroup>(Index(1, 20, null, groupBy)).ToList();
             Assert.Equal(keys, groups.Select(g => g.Key));
             Assert.Equal(new[] { 5, 9, 17 }, groups.Single(g => (bool)g.Key).Items.Cast<Product>().Select(p => p.ProductID));
+        }
+
+        [Fact]
+        public void GroupingWithSorting()
+        {
+            var groups = Items<AggregateFunctionsGroup>(Index(1, 5, "ProductName-asc", "Discontinued-desc"));
+            Assert.Equal(new[] { 17, 5, 9, 3, 18 }, groups.SelectMany(g => g.Items.Cast<Product>()).Select(p => p.ProductID));
         }
 
         [Fact]

@@ -245,6 +245,8 @@ namespace TelerikMvcApplication3.Controllers
             {
                 foreach (SortDescriptor descriptor in sortDescriptors)
                 {
+                    // Once the groups or an earlier sort have ordered the data, a sort only orders within them.
+                    var ordered = data as IOrderedQueryable<Product>;
                     if (descriptor.SortDirection == System.ComponentModel.ListSortDirection.Ascending)
 
 
@@ -252,23 +254,23 @@ namespace TelerikMvcApplication3.Controllers
                         {
                             case ("ProductID"):
                                 {
-                                    data = data.OrderBy((order) => order.ProductID);
+                                    data = ordered != null ? ordered.ThenBy((order) => order.ProductID) : data.OrderBy((order) => order.ProductID);
                                     break;
                                 }
                             case ("ProductName"):
                                 {
-                                    data = data.OrderBy((order) => order.ProductName);
+                                    data = ordered != null ? ordered.ThenBy((order) => order.ProductName) : data.OrderBy((order) => order.ProductName);
                                     break;
                                 }
                             case ("Discontinued"):
                                 {
-                                    data = data.OrderBy((order) => order.Discontinued);
+                                    data = ordered != null ? ordered.ThenBy((order) => order.Discontinued) : data.OrderBy((order) => order.Discontinued);
                                     break;
                                 }
 
                             case ("QuantityPerUnit"):
                                 {
-                                    data = data.OrderBy((order) => order.QuantityPerUnit);
+                                    data = ordered != null ? ordered.ThenBy((order) => order.QuantityPerUnit) : data.OrderBy((order) => order.QuantityPerUnit);
                                     break;
                                 }
                         }
@@ -279,23 +281,23 @@ namespace TelerikMvcApplication3.Controllers
                         {
                             case ("ProductID"):
                                 {
-                                    data = data.OrderByDescending((order) => order.ProductID);
+                                    data = ordered != null ? ordered.ThenByDescending((order) => order.ProductID) : data.OrderByDescending((order) => order.ProductID);
                                     break;
                                 }
                             case ("ProductName"):
                                 {
-                                    data = data.OrderByDescending((order) => order.ProductName);
+                                    data = ordered != null ? ordered.ThenByDescending((order) => order.ProductName) : data.OrderByDescending((order) => order.ProductName);
                                     break;
                                 }
                             case ("Discontinued"):
                                 {
-                                    data = data.OrderByDescending((order) => order.Discontinued);
+                                    data = ordered != null ? ordered.ThenByDescending((order) => order.Discontinued) : data.OrderByDescending((order) => order.Discontinued);
                                     break;
                                 }
 
                             case ("QuantityPerUnit"):
                                 {
-                                    data = data.OrderByDescending((order) => order.QuantityPerUnit);
+                                    data = ordered != null ? ordered.ThenByDescending((order) => order.QuantityPerUnit) : data.OrderByDescending((order) => order.QuantityPerUnit);
                                     break;
                                 }
                         }
