@@ -32,23 +32,23 @@ namespace TelerikMvcApplication3.Controllers
         {
             using (var northwind = new NorthwindDataContext())
             {
-                var orders = northwind.Products.AsQueryable();
+                var products = northwind.Products.AsQueryable();
 
-                ViewData["Total"] = orders.Count();
+                ViewData["Total"] = products.Count();
                 var groups = command.GroupDescriptors;
 
-                orders = ApplySorting(orders, groups, command.SortDescriptors);
-                orders = ApplyPaging(command.Page, command.PageSize, orders);
+                products = ApplySorting(products, groups, command.SortDescriptors);
+                products = ApplyPaging(command.Page, command.PageSize, products);
 
 
 
                 if (groups.Any())
                 {
-                    return ApplyGrouping(orders, groups);
+                    return ApplyGrouping(products, groups);
                 }
                 else
                 {
-                    return orders.ToList();
+                    return products.ToList();
                 }
             }
         }
