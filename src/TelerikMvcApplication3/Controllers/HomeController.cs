@@ -191,23 +191,23 @@ namespace TelerikMvcApplication3.Controllers
                         {
                             case ("ProductID"):
                                 {
-                                    data = data.OrderBy((order) => order.ProductID);
+                                    data = data.OrderBy((product) => product.ProductID);
                                     break;
                                 }
                             case ("ProductName"):
                                 {
-                                    data = data.OrderBy((order) => order.ProductName);
+                                    data = data.OrderBy((product) => product.ProductName);
                                     break;
                                 }
                             case ("Discontinued"):
                                 {
-                                    data = data.OrderBy((order) => order.Discontinued);
+                                    data = data.OrderBy((product) => product.Discontinued);
                                     break;
                                 }
 
                             case ("QuantityPerUnit"):
                                 {
-                                    data = data.OrderBy((order) => order.QuantityPerUnit);
+                                    data = data.OrderBy((product) => product.QuantityPerUnit);
                                     break;
                                 }
                         }
@@ -218,23 +218,23 @@ namespace TelerikMvcApplication3.Controllers
                         {
                             case ("ProductID"):
                                 {
-                                    data = data.OrderByDescending((order) => order.ProductID);
+                                    data = data.OrderByDescending((product) => product.ProductID);
                                     break;
                                 }
                             case ("ProductName"):
                                 {
-                                    data = data.OrderByDescending((order) => order.ProductName);
+                                    data = data.OrderByDescending((product) => product.ProductName);
                                     break;
                                 }
                             case ("Discontinued"):
                                 {
-                                    data = data.OrderByDescending((order) => order.Discontinued);
+                                    data = data.OrderByDescending((product) => product.Discontinued);
                                     break;
                                 }
 
                             case ("QuantityPerUnit"):
                                 {
-                                    data = data.OrderByDescending((order) => order.QuantityPerUnit);
+                                    data = data.OrderByDescending((product) => product.QuantityPerUnit);
                                     break;
                                 }
                         }
@@ -254,23 +254,23 @@ namespace TelerikMvcApplication3.Controllers
                         {
                             case ("ProductID"):
                                 {
-                                    data = ordered != null ? ordered.ThenBy((order) => order.ProductID) : data.OrderBy((order) => order.ProductID);
+                                    data = ordered != null ? ordered.ThenBy((product) => product.ProductID) : data.OrderBy((product) => product.ProductID);
                                     break;
                                 }
                             case ("ProductName"):
                                 {
-                                    data = ordered != null ? ordered.ThenBy((order) => order.ProductName) : data.OrderBy((order) => order.ProductName);
+                                    data = ordered != null ? ordered.ThenBy((product) => product.ProductName) : data.OrderBy((product) => product.ProductName);
                                     break;
                                 }
                             case ("Discontinued"):
                                 {
-                                    data = ordered != null ? ordered.ThenBy((order) => order.Discontinued) : data.OrderBy((order) => order.Discontinued);
+                                    data = ordered != null ? ordered.ThenBy((product) => product.Discontinued) : data.OrderBy((product) => product.Discontinued);
                                     break;
                                 }
 
                             case ("QuantityPerUnit"):
                                 {
-                                    data = ordered != null ? ordered.ThenBy((order) => order.QuantityPerUnit) : data.OrderBy((order) => order.QuantityPerUnit);
+                                    data = ordered != null ? ordered.ThenBy((product) => product.QuantityPerUnit) : data.OrderBy((product) => product.QuantityPerUnit);
                                     break;
                                 }
                         }
@@ -281,23 +281,23 @@ namespace TelerikMvcApplication3.Controllers
                         {
                             case ("ProductID"):
                                 {
-                                    data = ordered != null ? ordered.ThenByDescending((order) => order.ProductID) : data.OrderByDescending((order) => order.ProductID);
+                                    data = ordered != null ? ordered.ThenByDescending((product) => product.ProductID) : data.OrderByDescending((product) => product.ProductID);
                                     break;
                                 }
                             case ("ProductName"):
                                 {
-                                    data = ordered != null ? ordered.ThenByDescending((order) => order.ProductName) : data.OrderByDescending((order) => order.ProductName);
+                                    data = ordered != null ? ordered.ThenByDescending((product) => product.ProductName) : data.OrderByDescending((product) => product.ProductName);
                                     break;
                                 }
                             case ("Discontinued"):
                                 {
-                                    data = ordered != null ? ordered.ThenByDescending((order) => order.Discontinued) : data.OrderByDescending((order) => order.Discontinued);
+                                    data = ordered != null ? ordered.ThenByDescending((product) => product.Discontinued) : data.OrderByDescending((product) => product.Discontinued);
                                     break;
                                 }
 
                             case ("QuantityPerUnit"):
                                 {
-                                    data = ordered != null ? ordered.ThenByDescending((order) => order.QuantityPerUnit) : data.OrderByDescending((order) => order.QuantityPerUnit);
+                                    data = ordered != null ? ordered.ThenByDescending((product) => product.QuantityPerUnit) : data.OrderByDescending((product) => product.QuantityPerUnit);
                                     break;
                                 }
                         }
