@@ -142,8 +142,7 @@ namespace TelerikMvcApplication3.Controllers
                             }
                 }
             }
-            var groups = tempSelector(data).ToList();
-            return groups;
+            return tempSelector(data).ToList();
         }
 
         private static IEnumerable<AggregateFunctionsGroup> BuildOuterGroup<U>(IEnumerable<Product> group, System.Func<Product, U> groupSelector, System.Func<IEnumerable<Product>, IEnumerable<AggregateFunctionsGroup>> subgroupSelector)
